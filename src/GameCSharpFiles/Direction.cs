@@ -1,0 +1,6 @@
+public enum Direction : byte {
+	up = 0,
+	right,
+	down,
+	left
+}

@@ -1,0 +1,3 @@
+public interface ILocalised {
+	void LocaleChanged(string newText);
+}

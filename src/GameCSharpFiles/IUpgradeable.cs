@@ -1,0 +1,3 @@
+public interface IUpgradeable {
+	void UpdateCallback(Upg type, float newValue);
+}

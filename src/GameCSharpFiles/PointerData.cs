@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public struct PointerData {
+	public RectTransform pointer;
+	public int coreTileX, coreTileY;
+}

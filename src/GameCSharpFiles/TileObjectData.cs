@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public struct TileObjectData {
+	public int usedIndex, arrayIndex, tileIndex;
+}
