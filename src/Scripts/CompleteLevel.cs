@@ -140,7 +140,7 @@ public class CompleteLevel : MonoBehaviour {
 			ShieldUpgradesFrame.SetActive(false);
 			NewShieldButton.gameObject.SetActive(UpgradePanel.PlayerToUpgrade.Bank >= 2000);
 		}
-		if ((UpgradePanel.PlayerToUpgrade.GunsOwned & GunFlags.SPINER) == GunFlags.SPINER) {
+		if ((UpgradePanel.PlayerToUpgrade.GunsOwned & GunFlags.Spinigun) == GunFlags.Spinigun) {
 			NewSpinigunFrame.SetActive(false);
 			SpinigunButton.gameObject.SetActive(true);
 			SpinigunFrame.SetActive(true);
@@ -151,7 +151,7 @@ public class CompleteLevel : MonoBehaviour {
 			SpinigunFrame.SetActive(false);
 			NewSpinigunButton.gameObject.SetActive(UpgradePanel.PlayerToUpgrade.Bank >= 2000);
 		}
-		if ((UpgradePanel.PlayerToUpgrade.GunsOwned & GunFlags.TRIPLE) == GunFlags.TRIPLE) {
+		if ((UpgradePanel.PlayerToUpgrade.GunsOwned & GunFlags.TripleGun) == GunFlags.TripleGun) {
 			NewTripleGunFrame.SetActive(false);
 			TripleGunButton.gameObject.SetActive(true);
 			TripleGunFrame.SetActive(true);
@@ -162,7 +162,7 @@ public class CompleteLevel : MonoBehaviour {
 			TripleGunFrame.SetActive(false);
 			NewTripleGunButton.gameObject.SetActive(UpgradePanel.PlayerToUpgrade.Bank >= 2000);
 		}
-		if ((UpgradePanel.PlayerToUpgrade.GunsOwned & GunFlags.BEAM) == GunFlags.BEAM) {
+		if ((UpgradePanel.PlayerToUpgrade.GunsOwned & GunFlags.BeamGun) == GunFlags.BeamGun) {
 			BeamDamagePanel.SetActive(true);
 			BeamGunPanel.SetActive(false);
 			BeamGunFrame.gameObject.SetActive(true);

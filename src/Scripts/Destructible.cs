@@ -21,6 +21,7 @@ public class Destructible : MonoBehaviour {
 		if (DeathEffectPrefab != null) {
 			Instantiate(DeathEffectPrefab, transform.position, transform.rotation);
 		}
+		SendMessageUpwards("TileKilled", transform.position, SendMessageOptions.DontRequireReceiver);
 		Destroy(gameObject);
 	}
 

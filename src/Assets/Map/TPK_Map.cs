@@ -13,6 +13,7 @@ internal class TPK_Map {
     public const int WIDTH_TILES = 1 << W_TILES_LOG2;
     public const int H_TILES_LOG2 = 7;
     public const int HEIGHT_TILES = 1 << H_TILES_LOG2;
+    public int MapSize { get { return WIDTH_TILES; } }
 
 
     /// <summary>
@@ -203,7 +204,7 @@ internal class TPK_Map {
 
                     if(num > 1)
                     {
-                        dummy_tile |= TileFlags.through;
+                        dummy_tile |= TileFlags.wall;
                     }
 
                     tiles[i, j] = dummy_tile;

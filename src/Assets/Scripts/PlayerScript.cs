@@ -4,9 +4,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 
-public enum GunType : byte { SingleGun, Spinigun, TripleGun, BeamGun, Invalidate = 99 }
-[Flags] public enum GunFlags : byte { SingleGun = 1, Spinigun = 2, TripleGun = 4, BeamGun = 8 }
-
 public class PlayerScript : MonoBehaviour, IUpgradeable, ILocalised
 {
     public static bool UIActive = true;

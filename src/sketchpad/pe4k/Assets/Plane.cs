@@ -2,25 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 
-#region Data structures
-public struct ChainData
-{
-	public TileFlags match, direction;
-	public int next;
-}
-
-public struct TileObjectData
-{
-	public int usedIndex, arrayIndex, tileIndex;
-}
-
-public struct PointerData
-{
-	public RectTransform pointer;
-	public int coreTileX, coreTileY;
-}
-#endregion Data structures
-
 //	The main map control class
 //	- keeps the region of the map nearest the player present as objects
 //	- keeps the full map as a 128x128 TPK_Map
@@ -704,11 +685,11 @@ public class Plain : MonoBehaviour
 					unusedIndex = tileObjFreeStack[--freeCount];
 
 					//	various tile situations
-					if ((tile & (TileFlags.octagon | TileFlags.blank)) == (TileFlags.octagon | TileFlags.blank))
+					if ((tile & (TileFlags.core | TileFlags.boss)) == (TileFlags.core | TileFlags.boss))
 					{
 						type = BossCorePrefab;
 					}
-					else if ((tile & TileFlags.octagon) == TileFlags.octagon)
+					else if ((tile & TileFlags.core) == TileFlags.core)
 					{
 						type = CorePrefab;
 						if ((tile & (TileFlags.up | TileFlags.down)) != 0)
@@ -853,7 +834,7 @@ public class Plain : MonoBehaviour
 		DestroyTileObject(FindTileObject(tileY << 7 | tileX));
 		map.SetTile(tileX, tileY, TileFlags.space);
 
-		if ((tile & TileFlags.octagon) == TileFlags.octagon)
+		if ((tile & TileFlags.core) == TileFlags.core)
 			StartMultiChains(tileX, tileY, tile);
 		else if ((tile & TileFlags.wall) == TileFlags.wall)
 			playerScript.Score += 10;
@@ -903,11 +884,11 @@ public class Plain : MonoBehaviour
 	{
 		ChainData currData;
 
-		if ((directions & TileFlags.octagon) == TileFlags.octagon)
+		if ((directions & TileFlags.core) == TileFlags.core)
 		{
 			//	cores worth 50 - boss cores worth double, and clear their corner walls
 			int score = 50;
-			if ((directions & TileFlags.blank) == TileFlags.blank)
+			if ((directions & TileFlags.boss) == TileFlags.boss)
 			{
 				score <<= 1;
 				for (int dy = -1; dy < 2; dy += 2)
@@ -1064,7 +1045,7 @@ public class Plain : MonoBehaviour
 						if (objectData.usedIndex >= 0)
 						{
 							Transform t = tileObjects[objectData.arrayIndex];
-							tileObjects[objectData.arrayIndex] = Instantiate(TilePrefabs[(int)((byte)tile & (byte)TileFlags.allDirs)], t.position, t.rotation);
+							tileObjects[objectData.arrayIndex] = Instantiate(TilePrefabs[(int)((byte)tile & (byte)TileFlags.allDirs)], t.position, t.rotation, transform);
 							Destroy(t.gameObject);
 						}
 
