@@ -57,6 +57,7 @@ namespace UnityEngine
             invokes.Clear();
             doomed.Clear();
             contacts.Clear();
+            Input.Clear();
             Time.timeScale = 1;
         }
 

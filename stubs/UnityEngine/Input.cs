@@ -95,6 +95,14 @@ namespace UnityEngine
             up.Clear();
         }
 
+        internal static void Clear()
+        {
+            EndFrame();
+            held.Clear();
+            axes.Clear();
+            joysticks.Clear();
+        }
+
         // JoystickButtonN answers for any stick, as in Unity.
         private static bool Any(HashSet<KeyCode> set, KeyCode key)
         {
