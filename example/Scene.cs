@@ -146,7 +146,8 @@ public static class Scene
         ControlsMenu controls = ControlsScreen(s, ps);
         Button(s, "ConfigureControls").onClick.AddListener(controls.InitControls);
         Make("AxisSlider", s, typeof(Slider), typeof(AxisSlider)).GetComponent<Slider>().minValue = -1;
-        s.Find("AxisSlider").GetComponent<AxisSlider>().AxisName = Label("Axis1", s.Find("AxisSlider"));
+        Text axisName = s.Find("AxisSlider").GetComponent<AxisSlider>().AxisName = Label("AxisName", s.Find("AxisSlider"));
+        axisName.text = "Axis1";
         Make("ButtonLight", s, typeof(Image), typeof(ButtonLight));
 
         foreach (GameObject root in roots)
