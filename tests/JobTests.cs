@@ -38,8 +38,11 @@ public class JobTests : GameTest
     public void DrivingStreamsTheTilesAroundTheTank()
     {
         NewGame();
-        Run("press W\nframes 300\nrelease W\npress D\nframes 200\nrelease D\nframes 100");
+        Run("press W\nframes 300");
+        Assert.Equal((true, false), (Find("Player/EnginePosZ/Engine").GetComponent<Light>().enabled, Find("Player/EngineNegZ/Engine").GetComponent<Light>().enabled));
+        Run("release W\npress D\nframes 200\nrelease D\nframes 100");
         Vector3 p = Player.transform.position;
+        Assert.Equal(p.z - 8, Find("Camera").transform.position.z, 2);
         Assert.True(p.z > 30 && p.x > 20, "the tank drove north then east: " + p);
         Transform[] planes = Children("Ice").Where(t => t.name.StartsWith("Plane")).ToArray();
         Assert.All(planes, t => Assert.True(Mathf.Abs(t.position.x - p.x) < 32 && Mathf.Abs(t.position.z - p.z) < 32));
@@ -55,11 +58,15 @@ public class JobTests : GameTest
     public void TheTurretAimsAndFires()
     {
         NewGame();
+        Player.Upgs[Upg.SingleDamage] = 2;
         Run("press J\nframes 40\nrelease J\npress Space\nframes 10\nrelease Space\nframes 10");
         Assert.Equal(-90, Mathf.DeltaAngle(0, Find("Player/Turret").transform.rotation.eulerAngles.y), 1);
         Rigidbody[] bullets = Engine.Roots.Where(r => r.name == "Bullet(Clone)").Select(b => b.GetComponent<Rigidbody>()).ToArray();
         Assert.Single(bullets);
         Assert.True(bullets[0].velocity.x < -10 && bullets[0].transform.position.x < -2);
+        Assert.Equal(2, bullets[0].mass);
+        Run("frames 40");
+        Assert.DoesNotContain(Engine.Roots, r => r.name == "Bullet(Clone)");
         Menu.AutoFire = true;
         Run("frames 50");
         Assert.True(Engine.Roots.Count(r => r.name == "Bullet(Clone)") > 1);
@@ -139,6 +146,7 @@ public class JobTests : GameTest
         UnityEngine.Object.Instantiate(explosion, Player.transform.position, Quaternion.identity);
         Run("frames 1");
         Assert.Equal((0f, 5f, 100f), (Player.Shield, Player.Armor, Player.Health));
+        Assert.Equal(Color.yellow, Player.GetComponent<Renderer>().material.color);
         Assert.Equal(0, ((RectTransform)Find("Canvas/HUD/ShieldBar").transform).anchorMax.y, 3);
         UnityEngine.Object.Instantiate(explosion, Player.transform.position, Quaternion.identity);
         Run("frames 1");
@@ -150,6 +158,8 @@ public class JobTests : GameTest
         Assert.Equal(25, Player.Health, 0);
         Assert.Equal(.25f, ((RectTransform)Find("Canvas/HUD/HealthBar").transform).anchorMax.y, 2);
         Assert.True(Player.KlaxonOn);
+        Run("frames 10");
+        Assert.Equal(Color.white, Player.GetComponent<Renderer>().material.color);
     }
 
     [Fact]
@@ -226,11 +236,15 @@ public class JobTests : GameTest
         Run("click " + settings + "ConfigureControls\nclick " + settings + "Controls/ControlPanel/PosKeysText/AddPosKeyButton\nframes 2\npress F\nframes 1\nrelease F\nframes 1\nclick " + settings + "Back");
         NewGame();
         Player.Bank = 1234;
+        Player.Upgs[Upg.CorePower] = 150;
+        UpgradePanel.Levels[Upg.CorePower] = 2;
         Player.LevelCompleted(0);
         Run("frames 2\nclick Canvas/LevelUp(Clone)/NextArea\nframes 2");
         Menu.AutoFire = Screen.fullScreen = false;
         Menu.MusicVolume = 1;
+        UpgradePanel.Levels[Upg.CorePower] = 0;
         Start();
+        Assert.Equal((150f, 2f), (Player.Upgs[Upg.CorePower], UpgradePanel.Levels[Upg.CorePower]));
         Assert.Equal("Return to Area 1", Text("Canvas/Menus/Main/Continue/Text"));
         Assert.Equal(1234, Player.Bank);
         Assert.True(Menu.AutoFire && Screen.fullScreen);
