@@ -60,7 +60,7 @@ public class JobTests : GameTest
         NewGame();
         Player.Upgs[Upg.SingleDamage] = 2;
         Run("press J\nframes 40\nrelease J\npress Space\nframes 10\nrelease Space\nframes 10");
-        Assert.Equal(-90, Mathf.DeltaAngle(0, Find("Player/Turret").transform.rotation.eulerAngles.y), 1);
+        Assert.Equal(-1, Find("Player/Turret").transform.forward.x, 3);
         Rigidbody[] bullets = Engine.Roots.Where(r => r.name == "Bullet(Clone)").Select(b => b.GetComponent<Rigidbody>()).ToArray();
         Assert.Single(bullets);
         Assert.True(bullets[0].velocity.x < -10 && bullets[0].transform.position.x < -2);

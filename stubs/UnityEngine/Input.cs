@@ -41,19 +41,6 @@ namespace UnityEngine
         private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         private static readonly List<string> joysticks = new List<string>();
 
-        // Unity's names for the keys that are not a single printable character.
-        private static readonly Dictionary<string, KeyCode> names = new Dictionary<string, KeyCode>
-        {
-            ["backspace"] = KeyCode.Backspace, ["tab"] = KeyCode.Tab, ["return"] = KeyCode.Return,
-            ["escape"] = KeyCode.Escape, ["space"] = KeyCode.Space, ["delete"] = KeyCode.Delete,
-            ["up"] = KeyCode.UpArrow, ["down"] = KeyCode.DownArrow, ["right"] = KeyCode.RightArrow, ["left"] = KeyCode.LeftArrow,
-            ["insert"] = KeyCode.Insert, ["home"] = KeyCode.Home, ["end"] = KeyCode.End,
-            ["page up"] = KeyCode.PageUp, ["page down"] = KeyCode.PageDown,
-            ["right shift"] = KeyCode.RightShift, ["left shift"] = KeyCode.LeftShift,
-            ["right ctrl"] = KeyCode.RightControl, ["left ctrl"] = KeyCode.LeftControl,
-            ["right alt"] = KeyCode.RightAlt, ["left alt"] = KeyCode.LeftAlt,
-        };
-
         public static bool anyKey => held.Count > 0;
 
         public static bool GetKey(KeyCode key) => Any(held, key);
@@ -113,26 +100,15 @@ namespace UnityEngine
                 && (set.Contains(KeyCode.Joystick1Button0 + n) || set.Contains(KeyCode.Joystick2Button0 + n));
         }
 
+        // a joystick button by Unity's name: "joystick button N" or "joystick K button N"
         private static KeyCode? FromName(string name)
         {
-            string s = name.Trim().ToLowerInvariant();
-            if (s.StartsWith("joystick "))
-            {
-                string[] parts = s.Split(' ');
-                if (parts.Length == 3 && parts[1] == "button" && int.TryParse(parts[2], out int b) && b >= 0 && b < 20)
-                    return KeyCode.JoystickButton0 + b;
-                if (parts.Length == 4 && parts[2] == "button" && int.TryParse(parts[1], out int j) && int.TryParse(parts[3], out b)
-                    && j >= 1 && b >= 0 && b < 20)
-                    return j <= 2 ? KeyCode.JoystickButton0 + 20 * j + b : (KeyCode?)null;
-            }
-            else if (s.Length == 1 && Enum.IsDefined(typeof(KeyCode), (int)s[0]))
-                return (KeyCode)s[0];
-            else if (names.TryGetValue(s, out KeyCode k))
-                return k;
-            else if (s.Length > 1 && s[0] == 'f' && int.TryParse(s.Substring(1), out int f) && f >= 1 && f <= 12)
-                return KeyCode.F1 + (f - 1);
-            else if (s.StartsWith("mouse ") && int.TryParse(s.Substring(6), out int m) && m >= 0 && m <= 6)
-                return KeyCode.Mouse0 + m;
+            string[] parts = name.Trim().ToLowerInvariant().Split(' ');
+            if (parts[0] == "joystick" && parts.Length == 3 && parts[1] == "button" && int.TryParse(parts[2], out int b) && b >= 0 && b < 20)
+                return KeyCode.JoystickButton0 + b;
+            if (parts[0] == "joystick" && parts.Length == 4 && parts[2] == "button" && int.TryParse(parts[1], out int j) && int.TryParse(parts[3], out b)
+                && j >= 1 && b >= 0 && b < 20)
+                return j <= 2 ? KeyCode.JoystickButton0 + 20 * j + b : (KeyCode?)null;
             throw new ArgumentException("Input Key named: " + name + " is unknown");
         }
     }
