@@ -80,7 +80,7 @@ public static class Scene
         explosion.transform.localScale = new Vector3(2, 2, 2);
         GameObject shot = Prefab("Shot", typeof(Collider), typeof(DamageField), typeof(Tracker), typeof(DieOutOfRange));
         shot.GetComponent<Collider>().isTrigger = true;
-        shot.GetComponent<DamageField>().Damage = 5;
+        shot.GetComponent<DamageField>().Damage = 2;
         shot.GetComponent<DieOutOfRange>().Range = 25;
         shot.transform.localScale = new Vector3(.3f, .3f, .3f);
         GameObject debris = Effect("Debris");
@@ -94,8 +94,8 @@ public static class Scene
             plain.TurretPrefabs[i] = Tile("Turret" + i, debris, typeof(Spawner));
             Spawner guns = plain.TurretPrefabs[i].GetComponent<Spawner>();
             guns.Prefab = shot;
-            guns.Interval = 3 - i * .25f;
-            guns.Range = 16;
+            guns.Interval = 5 - i * .25f;
+            guns.Range = 12;
         }
         plain.CorePrefab = Tile("Core", debris);
         plain.BossCorePrefab = Tile("BossCore", debris);
