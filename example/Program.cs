@@ -13,6 +13,7 @@ public static class Program
     public static void Main()
     {
         Scene.Build();
+        Engine.Frame(FrameSeconds);     // the scene is up before the player can act
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -107,7 +108,10 @@ public static class Program
     private static string Show(GameObject go)
     {
         Text text = go.GetComponent<Text>() ?? FirstText(go.transform);
-        return (text == null ? "(no text)" : "\"" + text.text + "\"") + (go.activeInHierarchy ? " active " : " inactive ") + Position(go.transform);
+        string state = go.GetComponent<Toggle>() is Toggle t ? (t.isOn ? " on" : " off")
+            : go.GetComponent<Slider>() is Slider s ? " " + s.value.ToString(CultureInfo.InvariantCulture)
+            : go.GetComponent<Dropdown>() is Dropdown d && d.options.Count > 0 ? " [" + d.options[d.value].text + "]" : "";
+        return (text == null ? "(no text)" : "\"" + text.text.Replace("\n", "\\n") + "\"") + state + (go.activeInHierarchy ? " active " : " inactive ") + Position(go.transform);
     }
 
     private static Text FirstText(Transform t)
