@@ -198,6 +198,7 @@ public class JobTests : GameTest
         Assert.True(Active("Canvas/Menus/Main"));
         Assert.False(Active("Canvas/Menus/Pause"));
         Assert.False(Active("Canvas/HUD"));
+        Assert.Equal(1, Time.timeScale);
     }
 
     [Fact]

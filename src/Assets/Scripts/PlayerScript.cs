@@ -379,6 +379,7 @@ public class PlayerScript : MonoBehaviour, IUpgradeable, ILocalised
             gunObject = null;
         }
         Paused = false;
+        Time.timeScale = 1;
         UIActive = true; ;
         HealAll();
     }
