@@ -71,7 +71,11 @@ public abstract class GameTest : IDisposable
 
     protected static bool Active(string path) => Find(path) != null && Find(path).activeInHierarchy;
 
-    protected static Transform[] Children(string path) => Enumerable.Range(0, Find(path).transform.childCount).Select(i => Find(path).transform.GetChild(i)).ToArray();
+    protected static Transform[] Children(string path)
+    {
+        Transform t = Find(path).transform;
+        return Enumerable.Range(0, t.childCount).Select(t.GetChild).ToArray();
+    }
 
     protected static Transform[] Tiles() => Children("Ice").Where(t => !t.name.StartsWith("Plane")).ToArray();
 

@@ -61,14 +61,15 @@ namespace UnityEngine
             Time.timeScale = 1;
         }
 
-        private static List<MonoBehaviour> Running(bool started) =>
-            objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<MonoBehaviour>()
-                .Where(b => b.started == started && b.enabled).ToList();
+        // the components of a kind on the objects active in the scene
+        private static List<T> Active<T>() => objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<T>().ToList();
+
+        private static List<MonoBehaviour> Running(bool started) => Active<MonoBehaviour>().Where(b => b.started == started && b.enabled).ToList();
 
         private static void Physics(float dt)
         {
-            var colliders = objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<Collider>().Where(c => c.enabled).ToList();
-            foreach (Rigidbody body in objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<Rigidbody>().ToList())
+            var colliders = Active<Collider>().Where(c => c.enabled).ToList();
+            foreach (Rigidbody body in Active<Rigidbody>())
                 body.Step(dt);
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Count; i++)
@@ -95,10 +96,14 @@ namespace UnityEngine
 
         private static void Notify(Collider a, Collider b, string message, object toA, object toB)
         {
-            foreach (MonoBehaviour m in a.gameObject.components.OfType<MonoBehaviour>().ToList())
-                if (m.Alive) Call(m, message, toA);
-            foreach (MonoBehaviour m in b.gameObject.components.OfType<MonoBehaviour>().ToList())
-                if (m.Alive) Call(m, message, toB);
+            Tell(a.gameObject, message, toA);
+            Tell(b.gameObject, message, toB);
+        }
+
+        private static void Tell(GameObject go, string message, object arg)
+        {
+            foreach (MonoBehaviour m in go.components.OfType<MonoBehaviour>().ToList())
+                if (m.Alive) Call(m, message, arg);
         }
 
         internal static void Wake(Component c)

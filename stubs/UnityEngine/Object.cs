@@ -47,7 +47,7 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             GameObject copy = CopyTree(source, map);
             foreach (var pair in map)
-                if (pair.Key is Component c && !(c is Transform) || pair.Key is RectTransform)
+                if (pair.Key is Component)
                     CopyFields(pair.Key, pair.Value, map);
             copy.name = source.name + "(Clone)";
             copy.transform.SetParent(parent, false);
