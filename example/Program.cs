@@ -72,18 +72,21 @@ public static class Program
         {
             case "click" when go.GetComponent<Button>() is Button button:
                 button.onClick.Invoke();
-                return "";
+                break;
             case "toggle" when go.GetComponent<Toggle>() is Toggle toggle && (arg == "on" || arg == "off"):
                 toggle.isOn = arg == "on";
-                return "";
+                break;
             case "choose" when go.GetComponent<Dropdown>() is Dropdown dropdown && int.TryParse(arg, out int n):
                 dropdown.value = n;
-                return "";
+                break;
             case "slide" when go.GetComponent<Slider>() is Slider slider && float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out float v):
                 slider.value = v;
-                return "";
+                break;
+            default:
+                return "cannot " + string.Join(" ", w);
         }
-        return "cannot " + string.Join(" ", w);
+        Engine.Frame(FrameSeconds);     // a frame passes while the screen answers
+        return "";
     }
 
     private static bool TryKey(string name, out KeyCode key)
@@ -111,7 +114,17 @@ public static class Program
         string state = go.GetComponent<Toggle>() is Toggle t ? (t.isOn ? " on" : " off")
             : go.GetComponent<Slider>() is Slider s ? " " + s.value.ToString(CultureInfo.InvariantCulture)
             : go.GetComponent<Dropdown>() is Dropdown d && d.options.Count > 0 ? " [" + d.options[d.value].text + "]" : "";
-        return (text == null ? "(no text)" : "\"" + text.text.Replace("\n", "\\n") + "\"") + state + (go.activeInHierarchy ? " active " : " inactive ") + Position(go.transform);
+        Transform tr = go.transform;
+        var sb = new StringBuilder((text == null ? "(no text)" : "\"" + text.text.Replace("\n", "\\n") + "\"") + state + (go.activeInHierarchy ? " active " : " inactive ") + Position(tr));
+        if (Quaternion.Angle(tr.rotation, Quaternion.identity) > 0.01f) sb.Append(" rotation " + Format(tr.rotation.eulerAngles));
+        if (Format(tr.localScale) != Format(Vector3.one)) sb.Append(" scale " + Format(tr.localScale));
+        Color? color = go.GetComponent<Text>()?.color ?? go.GetComponent<Image>()?.color ?? go.GetComponent<Renderer>()?.material.color;
+        if (color is Color c) sb.Append(string.Format(CultureInfo.InvariantCulture, " color ({0:0.##}, {1:0.##}, {2:0.##}, {3:0.##})", c.r, c.g, c.b, c.a));
+        if (tr is RectTransform rect) sb.Append(string.Format(CultureInfo.InvariantCulture, " anchorMax ({0:0.##}, {1:0.##})", rect.anchorMax.x, rect.anchorMax.y));
+        if (go.GetComponent<Light>() is Light light) sb.Append(light.enabled ? " light on" : " light off");
+        foreach (AudioSource audio in go.GetComponents<AudioSource>())
+            sb.Append(string.Format(CultureInfo.InvariantCulture, " audio {0} {1:0.##}", audio.isPlaying ? "playing" : "stopped", audio.volume));
+        return sb.ToString();
     }
 
     private static Text FirstText(Transform t)
@@ -135,5 +148,7 @@ public static class Program
         return sb.Length == 0 ? "(no children)" : sb.ToString().TrimEnd();
     }
 
-    private static string Position(Transform t) => string.Format(CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##}, {2:0.##})", t.position.x, t.position.y, t.position.z);
+    private static string Position(Transform t) => Format(t.position);
+
+    private static string Format(Vector3 v) => string.Format(CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##}, {2:0.##})", v.x, v.y, v.z);
 }

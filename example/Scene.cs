@@ -288,7 +288,9 @@ public static class Scene
         }
         Toggle Check(Transform parent, string name) => Make(name, parent, typeof(Toggle)).GetComponent<Toggle>();
         Choice(t, "ControllerDropdown", "None/Any/All").onValueChanged.AddListener(cm.StickChanged);
-        Choice(t, "PresetDropdown", "Default", "XBox360", "PS4", "Custom").onValueChanged.AddListener(cm.PresetChanged);
+        Dropdown preset = Choice(t, "PresetDropdown", "Default", "XBox360", "PS4", "Custom");
+        preset.value = 3;       // Custom, as ControlsMenu starts
+        preset.onValueChanged.AddListener(cm.PresetChanged);
         Transform panel = Make("ControlPanel", t).transform;
         Choice(panel, "ControlDropdown", "MoveX", "MoveY", "TurretX", "TurretY", "Fire", "SwapGuns", "Pause").onValueChanged.AddListener(v => cm.UpdateControls());
         Check(panel, "IgnoreNegToggle").onValueChanged.AddListener(cm.IgnoreNegChanged);

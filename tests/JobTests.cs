@@ -35,6 +35,18 @@ public class JobTests : GameTest
     }
 
     [Fact]
+    public void ShowTellsWhatTheScreenShows()
+    {
+        NewGame();
+        Assert.Matches(@"^""Area 0"" active \(0, 0, 0\) scale \(0\.\d+, 0\.\d+, 0\.\d+\) color \([\d.]+, [\d.]+, [\d.]+, [\d.]+\) anchorMax \(1, 1\)$", Run("show Canvas/LevelTitle(Clone)"));
+        Assert.Matches(@" rotation \(\d", Run("show Canvas/HUD/Radar/#0"));
+        Assert.EndsWith(" light off", Run("show Player/EnginePosZ/Engine"));
+        Run("press W\nframes 1");
+        Assert.EndsWith(" light on", Run("show Player/EnginePosZ/Engine"));
+        Assert.EndsWith(" audio playing 1 audio stopped 0 audio stopped 0", Run("show Ice"));
+    }
+
+    [Fact]
     public void DrivingStreamsTheTilesAroundTheTank()
     {
         NewGame();

@@ -136,7 +136,8 @@ public class RuleTests : GameTest
     public void ThePresetsLoad()
     {
         const string c = "Canvas/Menus/Settings/Controls/";
-        Run("click Canvas/Menus/Main/Settings\nframes 2\nclick Canvas/Menus/Settings/ConfigureControls\nchoose " + c + "ControlPanel/ControlDropdown 4");
+        Run("click Canvas/Menus/Main/Settings\nclick Canvas/Menus/Settings/ConfigureControls\nchoose " + c + "ControlPanel/ControlDropdown 4");
+        Assert.Equal(3, Find(c + "PresetDropdown").GetComponent<Dropdown>().value);
         Assert.Equal("Space, JoystickButton0", Text(c + "ControlPanel/PosKeysText"));
         Run("choose " + c + "PresetDropdown 1");
         Assert.Equal(new[] { -3 }, Player.Fire.GetAxes());
@@ -151,7 +152,7 @@ public class RuleTests : GameTest
     public void KeyCaptureWaitsForReleaseAndEscapeOrADuplicateChangesNothing()
     {
         const string c = "Canvas/Menus/Settings/Controls/";
-        Run("click Canvas/Menus/Main/Settings\nframes 2\nclick Canvas/Menus/Settings/ConfigureControls\nchoose " + c + "ControlPanel/ControlDropdown 1");
+        Run("click Canvas/Menus/Main/Settings\nclick Canvas/Menus/Settings/ConfigureControls\nchoose " + c + "ControlPanel/ControlDropdown 1\nchoose " + c + "PresetDropdown 0");
         Run("press W\nclick " + c + "ControlPanel/PosKeysText/AddPosKeyButton\nframes 2");
         Assert.Equal("Release all keys", Text(c + "PressKey(Clone)"));
         Run("release W\nframes 1");

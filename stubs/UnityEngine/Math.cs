@@ -80,6 +80,26 @@ namespace UnityEngine
             return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         }
 
+        // the angles that Euler takes back to this rotation, each in [0, 360); z is 0 where x is ±90
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                float sx = Mathf.Clamp(2f * (w * x - y * z), -1f, 1f);
+                bool locked = Math.Abs(sx) > 0.9999f;
+                float ey = locked ? (float)Math.Atan2(2f * (w * y - x * z), 1f - 2f * (y * y + z * z))
+                                  : (float)Math.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y));
+                float ez = locked ? 0f : (float)Math.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
+                return new Vector3(Degrees((float)Math.Asin(sx)), Degrees(ey), Degrees(ez));
+            }
+        }
+
+        private static float Degrees(float radians)
+        {
+            float d = Mathf.Repeat(radians * Mathf.Rad2Deg, 360f);
+            return d > 359.995f ? 0f : d;
+        }
+
         private static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
         public static float Angle(Quaternion a, Quaternion b)
