@@ -20,6 +20,12 @@ public class JobTests : GameTest
         Assert.False(Active("Canvas/Menus"));
         Assert.Equal("SingleGun(Clone)", Find("Player/Turret/#0").name);
         Assert.True(File.Exists(Path.Combine(dataPath, "demo.balls")));
+        // area 3 lays a ring of seven mazes, each with its pointer
+        Player.StartGame(3);
+        Run("frames 2");
+        Assert.Equal(7, TilesWith(TileFlags.core).Length);
+        Run("press Escape\nframes 1\nrelease Escape\nclick Canvas/Menus/Pause/Exit");
+        Assert.Empty(Children("Canvas/HUD/Radar"));
     }
 
     [Fact]
@@ -56,6 +62,19 @@ public class JobTests : GameTest
         Vector3 p = Player.transform.position;
         Assert.Equal(p.z - 8, Find("Camera").transform.position.z, 2);
         Assert.True(p.z > 30 && p.x > 20, "the tank drove north then east: " + p);
+        TheTilesUnderThePlanesStand(p);
+        // in area 1, with lone walls all over the map, the tank goes north across the map's seam and back
+        Player.StartGame(1);
+        for (int i = 0; i < 80; i++)
+        {
+            Player.transform.position += new Vector3(0, 0, i < 40 ? 8 : -8);
+            Run("frames 1");
+        }
+        TheTilesUnderThePlanesStand(Player.transform.position);
+    }
+
+    private static void TheTilesUnderThePlanesStand(Vector3 p)
+    {
         Transform[] planes = Children("Ice").Where(t => t.name.StartsWith("Plane")).ToArray();
         Assert.All(planes, t => Assert.True(Mathf.Abs(t.position.x - p.x) < 32 && Mathf.Abs(t.position.z - p.z) < 32));
         // every tile of the map under the planes stands there, and nothing else

@@ -33,6 +33,10 @@ public class MazeAndControlTests
             }
         Assert.True(tiles > 40);
         Assert.Equal(1, Enumerable.Range(0, 128 * 128).Count(i => (map.GetTile(i % 128, i / 128) & TileFlags.core) != 0));
+        // a maze most of the map wide
+        map.Clear();
+        map.MakeMaze(64, 64, 50, 50);
+        Assert.True(Enumerable.Range(0, 128 * 128).Count(i => map.GetTile(i % 128, i / 128) != TileFlags.space) > 1500);
     }
 
     [Fact]
@@ -105,6 +109,11 @@ public class MazeAndControlTests
         Assert.False(c.GetJustPressed());
         Input.Release(KeyCode.A);
         Assert.True(c.GetNegJustReleased());
+        // a key kept for another stick answers for the chosen one
+        var fire = new UserControl("Fire", true);
+        fire.AddPosKey(KeyCode.Joystick2Button3);
+        Input.Press(KeyCode.Joystick1Button3);
+        Assert.Equal(1, fire.GetValue());
         UserControl.StickNumber = 0;
         Engine.Clear();
     }

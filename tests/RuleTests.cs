@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -103,6 +104,9 @@ public class RuleTests : GameTest
         Assert.Equal((0f, .5f, 0f), (Player.Upgs[Upg.ShieldStrength], Player.Upgs[Upg.SpiniDamage], UpgradePanel.Levels[Upg.SpiniDamage]));
         Assert.Equal("SingleGun(Clone)", Find("Player/Turret/#0").name);
         Assert.True(Active(m + "NewSpinigun/Buy"));
+        // a retry gives back the money and takes back what it bought
+        Run("click " + m + "NewShield/Buy\nclick Canvas/LevelUp(Clone)/Retry\nframes 1");
+        Assert.Equal((200, 10000, 0f), (Player.RespawnCost, Player.Bank, Player.Upgs[Upg.ShieldStrength]));
     }
 
     [Fact]
@@ -159,6 +163,9 @@ public class RuleTests : GameTest
         Assert.Equal("Press a key (Escape to cancel)", Text(c + "PressKey(Clone)"));
         Run("press Escape\nframes 2\nrelease Escape");
         Assert.Null(Find(c + "PressKey(Clone)"));
+        EventSystem.current.SetSelectedGameObject(Find(c + "PresetDropdown"));
+        Run("frames 1");
+        Assert.Equal(Find(c + "PresetDropdown"), EventSystem.current.currentSelectedGameObject);
         Run("click " + c + "ControlPanel/PosKeysText/AddPosKeyButton\nframes 1\npress W\nframes 2\nrelease W");
         Assert.Equal("W, UpArrow", Text(c + "ControlPanel/PosKeysText"));
         Assert.Equal(0, Find(c + "PresetDropdown").GetComponent<Dropdown>().value);

@@ -296,7 +296,7 @@ public class UserControl {
 	KeyCode currentKey(KeyCode baseCode) {
 		string s = baseCode.ToString();
 		if (s.StartsWith("Joystick"))
-			return (KeyCode)System.Enum.Parse(typeof(KeyCode), buttonPrefix + s.Substring(8));
+			return (KeyCode)System.Enum.Parse(typeof(KeyCode), buttonPrefix + s.Substring(s.IndexOf("Button")));
 		else
 			return baseCode;
 	}

@@ -111,6 +111,7 @@ public class CompleteLevel : MonoBehaviour {
 
 
 	public void Retry() {
+		Refund();
 		UpgradePanel.PlayerToUpgrade.Bank = startBank;
 		Destroy(gameObject);
 		UpgradePanel.PlayerToUpgrade.Restart();

@@ -56,6 +56,7 @@ public class ControlsMenu : MonoBehaviour {
 				UpdateControls();
 			}
 			EventSystem.current.SetSelectedGameObject(savedSelection);
+			keyPressCallback = null;
 		}
 	}
 

@@ -14,6 +14,9 @@ public class Destructible : MonoBehaviour {
 	}
 
 	void Hit() {
+		//	already dead, waiting to go
+		if (Health <= 0)
+			return;
 		if ((Health = Health - otherBody.mass) > 0) {
 			BroadcastMessage("FlashMat", Color.red);
 			return;

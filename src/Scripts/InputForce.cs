@@ -11,8 +11,8 @@ public class InputForce : MonoBehaviour {
 		body = GetComponent<Rigidbody>();
 	}
 
-	// Update is called once per frame
-	void Update () {
+	// FixedUpdate is called once per physics step
+	void FixedUpdate () {
 		body.AddForce(new Vector3(MoveX.GetValue(), 0, MoveY.GetValue()) * ForceApplied);
 	}
 }

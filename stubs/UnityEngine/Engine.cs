@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: the frame loop that the host drives. One frame: time advances,
-// due Invokes run, Start where due, Update, physics, LateUpdate, destroyed objects go, key edges clear.
+// due Invokes run, Start where due, Update, FixedUpdate and one physics step, LateUpdate,
+// destroyed objects go, key edges clear.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +39,8 @@ namespace UnityEngine
                     }
             foreach (MonoBehaviour b in Running(true))
                 if (b.Alive && b.isActiveAndEnabled) Call(b, "Update", null);
+            foreach (MonoBehaviour b in Running(true))
+                if (b.Alive && b.isActiveAndEnabled) Call(b, "FixedUpdate", null);
             Physics(Time.deltaTime);
             foreach (MonoBehaviour b in Running(true))
                 if (b.Alive && b.isActiveAndEnabled) Call(b, "LateUpdate", null);

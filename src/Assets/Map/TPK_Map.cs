@@ -19,7 +19,7 @@ internal class TPK_Map {
     /// <summary>
     /// マップ作成用のスタックの深さ。
     /// </summary>
-    private const int SITE_STACK_SIZE = 1 << 8;
+    private const int SITE_STACK_SIZE = 1 << (W_TILES_LOG2 + H_TILES_LOG2 - 2);
 
 
     //プロパティ

@@ -150,7 +150,9 @@ public class PlayerScript : MonoBehaviour, IUpgradeable, ILocalised
         body = GetComponent<Rigidbody>();
         engine = GetComponent<InputForce>();
 
+#if UNITY_STANDALONE_LINUX
         presetSuffix = "-Linux";
+#endif
     }
 
     private void OnEnable()
@@ -343,7 +345,7 @@ public class PlayerScript : MonoBehaviour, IUpgradeable, ILocalised
         if (startLevel >= 0) level = startLevel;
         if (level == 0) NewTank();
         Reset();
-        body.mass = Upgs[Upg.CoreMass] + (Upgs[Upg.ArmorStrength] * Upgs[Upg.ArmorWeight] / 10);
+        body.mass = Upgs[Upg.CoreMass] + (Upgs[Upg.CorePower] / 100) + (Upgs[Upg.ArmorStrength] * Upgs[Upg.ArmorWeight] / 10);
         engine.ForceApplied = Upgs[Upg.CorePower];
         ScaleHealthGauges();
         HealAll();

@@ -85,8 +85,8 @@ public class Plain : MonoBehaviour
 	private TPK_Map			map;
 	private PlayerScript	playerScript;
 
-	//	radar data management
-	PointerData[]			pointerList = new PointerData[6];
+	//	radar data management - room for the largest ring of mazes, area 3's seven
+	PointerData[]			pointerList = new PointerData[7];
 	int						pointerCount;
 	#endregion Fields
 	#region MonoBehaviour
@@ -303,7 +303,7 @@ public class Plain : MonoBehaviour
 
 				//	force maze clear of the map centre if at risk
 				if (Mathf.Abs(coreX - map.MapSize / 2) < bossMazeSize + 4 && Mathf.Abs(coreY - map.MapSize / 2) < bossMazeSize + 4)
-					coreX = Mathf.FloorToInt(map.MapSize / 2 + (bossMazeSize + 4) * Mathf.Sign(playerTileX - map.MapSize / 2));
+					coreX = Mathf.FloorToInt(map.MapSize / 2 + (bossMazeSize + 4) * Mathf.Sign((playerTileX >> TILE_SIZE_LOG2) - map.MapSize / 2));
 
 				//	create the core maze - negative coordinates mark it as the boss maze
 				MakeMaze(-coreX, -coreY, bossMazeSize, bossMazeSize, playerTileX, playerTileY);
@@ -760,13 +760,14 @@ public class Plain : MonoBehaviour
 				int tableIndex = tileObjIndex[arrayIndex = tileObjUsedList[usedIndex]];
 				int tileIndex;
 
-				int x = tableIndex & (map.MapSize - 1);
+				//	count the tile coordinates from the region's corner, across the map's wrap
+				int x = mapLeft + ((tableIndex - mapLeft) & (map.MapSize - 1));
 
 				//	if it's not true in the x range, move on
 				if (x < mapLeft || x > mapRight)
 					continue;
 
-				tileIndex = (tableIndex >> 7);
+				tileIndex = mapBottom + (((tableIndex >> 7) - mapBottom) & (map.MapSize - 1));
 				if (tileIndex >= mapBottom && tileIndex <= mapTop)
 					DestroyTileObject(usedIndex--);
 			}
@@ -783,10 +784,13 @@ public class Plain : MonoBehaviour
 			{
 				int tableIndex = tileObjIndex[arrayIndex = tileObjUsedList[usedIndex]];
 
+				//	count the row from the region's bottom row, across the map's wrap
+				tableIndex = (mapBottom + (((tableIndex >> 7) - mapBottom) & (map.MapSize - 1))) << 7 | (tableIndex & (map.MapSize - 1));
+
 				//	rows are in the upper bits, so the row range is a range of table indices
 				if (tableIndex >= tableLowLimit && tableIndex < tableHighLimit)
 				{
-					int x = tableIndex & (map.MapSize - 1);
+					int x = mapLeft + ((tableIndex - mapLeft) & (map.MapSize - 1));
 
 					//	if it's in the x range, delete it
 					if (x >= mapLeft && x <= mapRight)
@@ -1223,7 +1227,7 @@ public class Plain : MonoBehaviour
 	{
 		isTimeTrial = true;
 		timer = seconds;
-		timerInt = Mathf.CeilToInt(seconds + 2);
+		timerInt = Mathf.CeilToInt(seconds);
 		UpdateTimer();
 	}
 
