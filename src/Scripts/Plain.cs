@@ -229,7 +229,7 @@ public class Plain : MonoBehaviour
 				float	z = Mathf.Cos(angle);
 
 				//	start in a ring out of sight rotated randomly
-				Transform	o = Instantiate(BomberPrefabs[bomberIndex], Player.transform.position + new Vector3(Mathf.RoundToInt(x * 12.0f), bomberHeight, Mathf.RoundToInt(z * 12.0f)), Quaternion.AngleAxis(Mathf.Rad2Deg * (angle - Mathf.PI), Vector3.up), spawnParent.transform);
+				Transform	o = Instantiate(BomberPrefabs[bomberIndex], Player.position + new Vector3(Mathf.RoundToInt(x * 12.0f), bomberHeight, Mathf.RoundToInt(z * 12.0f)), Quaternion.AngleAxis(Mathf.Rad2Deg * (angle - Mathf.PI), Vector3.up), spawnParent.transform);
 
 				//	flying towards the player
 				o.GetComponent<Rigidbody>().velocity = new Vector3(x * -3.0f, 0, z * -3.0f);
@@ -427,7 +427,6 @@ public class Plain : MonoBehaviour
 		int wallSpacing;		//	spacing of lone wall tiles scattered over the map
 
 		int	nearBoss = 0;
-		int	currLevel = level;
 		float unbiasDifficulty = 0.6f + 0.4f / Menu.Difficulty;
 		
 		music[1].Stop();	music[1].volume = 0.0f;
@@ -444,15 +443,15 @@ public class Plain : MonoBehaviour
 		Spawner.IntervalMultipler = unbiasDifficulty;
 			
 		#region Level balance calculations
-		playerBord = currLevel + 4;
+		playerBord = level + 4;
 
 		//	if it's getting high, we work with less mazes on the ring
 		noneCenter = playerBord <= 7 ? 1 : 2;
 
 		//	get used turret pattern
-		turretIndex = currLevel % 5;
+		turretIndex = level % 5;
 		mazeSize = 6 - (turretIndex >> 1);
-		TilePrefabs[0] = PeripipePrefabs[currLevel == 1 ? 5 : turretIndex];
+		TilePrefabs[0] = PeripipePrefabs[level == 1 ? 5 : turretIndex];
 
 		//	calculate boss maze size, limited by the map
 		if ((bossMazeSize = 10 + nearBoss) > (map.MapSize >> TILE_SIZE_LOG2) - 6)
@@ -461,12 +460,12 @@ public class Plain : MonoBehaviour
 		bossSpawned = false;
 
 		//	tweak out mimimum and maximum bomber type indices - difficulty tweak also bacome available with each level increment
-		bomberIndex = minBomberIndex = Mathf.FloorToInt((currLevel - 2) / 3.0f);
+		bomberIndex = minBomberIndex = Mathf.FloorToInt((level - 2) / 3.0f);
 		maxBomberIndex = bomberIndex;
-		bomberFrequency = ((currLevel - 2) % 3) + bomberIndex;
+		bomberFrequency = ((level - 2) % 3) + bomberIndex;
 
 		//	lone walls get denser with each level
-		wallSpacing = currLevel != 0 ? 13 - ((currLevel + nearBoss) >> 1) : -1;
+		wallSpacing = level != 0 ? 13 - ((level + nearBoss) >> 1) : -1;
 
 		if (nearBoss == 0 && turretIndex == 0)
 			turretIndex = 5;
@@ -475,7 +474,7 @@ public class Plain : MonoBehaviour
 
 		//	make the ring big enough to hold all the mazes
 		ringSpacing = Mathf.CeilToInt(Mathf.Sqrt(mazeSize * mazeSize * 2) / Mathf.PI);
-		if ((ringSize = TILES_ACROSS - (currLevel >> 2) + mazeSize) < ringSpacing * mazeCount)
+		if ((ringSize = TILES_ACROSS - (level >> 2) + mazeSize) < ringSpacing * mazeCount)
 			ringSize = ringSpacing * mazeCount;
 		#endregion
 
@@ -492,9 +491,9 @@ public class Plain : MonoBehaviour
 			//	scatter lone wall tiles over the empty map, keeping the centre clear
 			if (wallSpacing > 0)
 			{
-				for (yOffset = wallSpacing >> 1; yOffset < 128; yOffset += wallSpacing)
+				for (yOffset = wallSpacing >> 1; yOffset < map.MapSize; yOffset += wallSpacing)
 				{
-					for (xOffset = wallSpacing >> 1; xOffset < 128; xOffset += wallSpacing)
+					for (xOffset = wallSpacing >> 1; xOffset < map.MapSize; xOffset += wallSpacing)
 						if (map.GetTile(xOffset, yOffset) == TileFlags.space)
 							map.SetTile(xOffset, yOffset, TileFlags.wall);
 				}
@@ -671,7 +670,7 @@ public class Plain : MonoBehaviour
 				TileFlags tile = map.GetTile(xIndex, yIndex);
 
 				//	calculate the tile index
-				tableIndex = yIndex << 7 | xIndex;
+				tableIndex = yIndex << TPK_Map.W_TILES_LOG2 | xIndex;
 
 				//	if the tile is not empty, we need to check for an occupied site
 				if (create = (tile != TileFlags.space))
@@ -767,7 +766,7 @@ public class Plain : MonoBehaviour
 				if (x < mapLeft || x > mapRight)
 					continue;
 
-				tileIndex = mapBottom + (((tableIndex >> 7) - mapBottom) & (map.MapSize - 1));
+				tileIndex = mapBottom + (((tableIndex >> TPK_Map.W_TILES_LOG2) - mapBottom) & (map.MapSize - 1));
 				if (tileIndex >= mapBottom && tileIndex <= mapTop)
 					DestroyTileObject(usedIndex--);
 			}
@@ -776,8 +775,8 @@ public class Plain : MonoBehaviour
 		else
 		{
 			//	the range of objects that could be influenced by the change - easiest to compare the values in the tiletable
-			int tableLowLimit = mapBottom << 7;
-			int tableHighLimit = (mapTop + 1) << 7;
+			int tableLowLimit = mapBottom << TPK_Map.W_TILES_LOG2;
+			int tableHighLimit = (mapTop + 1) << TPK_Map.W_TILES_LOG2;
 
 			//	search the used list - compare index with map location
 			for (usedIndex = 0; usedIndex < tileObjUsedList.Count; usedIndex++)
@@ -785,7 +784,7 @@ public class Plain : MonoBehaviour
 				int tableIndex = tileObjIndex[arrayIndex = tileObjUsedList[usedIndex]];
 
 				//	count the row from the region's bottom row, across the map's wrap
-				tableIndex = (mapBottom + (((tableIndex >> 7) - mapBottom) & (map.MapSize - 1))) << 7 | (tableIndex & (map.MapSize - 1));
+				tableIndex = (mapBottom + (((tableIndex >> TPK_Map.W_TILES_LOG2) - mapBottom) & (map.MapSize - 1))) << TPK_Map.W_TILES_LOG2 | (tableIndex & (map.MapSize - 1));
 
 				//	rows are in the upper bits, so the row range is a range of table indices
 				if (tableIndex >= tableLowLimit && tableIndex < tableHighLimit)
@@ -829,13 +828,13 @@ public class Plain : MonoBehaviour
 
 		//	work out the tile the shot hit, handling negative axes
 		hit = worldPos - Planes[0].position + new Vector3(TILE_SIZE * 2.0f, 0, TILE_SIZE * 2.0f);
-		int	tileX = (((int)Mathf.FloorToInt(hit.x) >> TILE_SIZE_LOG2) + originTileX) & (map.MapSize - 1);
-		int	tileY = (((int)Mathf.FloorToInt(hit.z) >> TILE_SIZE_LOG2) + originTileY) & (map.MapSize - 1);
+		int	tileX = ((Mathf.FloorToInt(hit.x) >> TILE_SIZE_LOG2) + originTileX) & (map.MapSize - 1);
+		int	tileY = ((Mathf.FloorToInt(hit.z) >> TILE_SIZE_LOG2) + originTileY) & (map.MapSize - 1);
 
 		//	calculate the tilemap index and get the tile - check the the tile is a tile we need to do anything with
 		tile = map.GetTile(tileX, tileY);
 
-		DestroyTileObject(FindTileObject(tileY << 7 | tileX));
+		DestroyTileObject(FindTileObject(tileY << TPK_Map.W_TILES_LOG2 | tileX));
 		map.SetTile(tileX, tileY, TileFlags.space);
 
 		if ((tile & TileFlags.core) == TileFlags.core)
@@ -877,7 +876,7 @@ public class Plain : MonoBehaviour
 			break;
 		}
 		//	tilemap location of the next processing item
-		currData.next = tileY << 7 | tileX;
+		currData.next = tileY << TPK_Map.W_TILES_LOG2 | tileX;
 
 		chainsInfo[chainCount++] = currData;
 		chainTime = Time.time + 0.1f;
@@ -903,7 +902,7 @@ public class Plain : MonoBehaviour
 						{
 							playerScript.Score += 10;
 							map.SetTile(tileX + dx, tileY + dy, TileFlags.space);
-							DestroyTileObject(FindTileObject((tileY + dy) << 7 | tileX + dx));
+							DestroyTileObject(FindTileObject((tileY + dy) << TPK_Map.W_TILES_LOG2 | tileX + dx));
 						}
 					}
 				}
@@ -924,7 +923,7 @@ public class Plain : MonoBehaviour
 			}
 		}
 
-		//	lose the octagon
+		//	keep only the exit directions
 		directions &= TileFlags.allDirs;
 
 		//	start a chain for each exit direction of the core
@@ -932,7 +931,7 @@ public class Plain : MonoBehaviour
 		if ((directions & TileFlags.up) == TileFlags.up)
 		{
 			currData.direction = TileFlags.up | TileFlags.core;
-			currData.next = ((tileY + 1) & (map.MapSize - 1)) << 7 | tileX;
+			currData.next = ((tileY + 1) & (map.MapSize - 1)) << TPK_Map.W_TILES_LOG2 | tileX;
 
 			chainsInfo[chainCount++] = currData;
 		}
@@ -940,7 +939,7 @@ public class Plain : MonoBehaviour
 		if ((directions & TileFlags.down) == TileFlags.down)
 		{
 			currData.direction = TileFlags.down | TileFlags.core;
-			currData.next = (((tileY - 1) & (map.MapSize - 1)) << 7) | tileX;
+			currData.next = (((tileY - 1) & (map.MapSize - 1)) << TPK_Map.W_TILES_LOG2) | tileX;
 
 			chainsInfo[chainCount++] = currData;
 		}
@@ -949,7 +948,7 @@ public class Plain : MonoBehaviour
 		if ((directions & TileFlags.right) == TileFlags.right)
 		{
 			currData.direction = TileFlags.right | TileFlags.core;
-			currData.next = (tileY << 7) | ((tileX + 1) & (map.MapSize - 1));
+			currData.next = (tileY << TPK_Map.W_TILES_LOG2) | ((tileX + 1) & (map.MapSize - 1));
 
 			chainsInfo[chainCount++] = currData;
 		}
@@ -957,7 +956,7 @@ public class Plain : MonoBehaviour
 		if ((directions & TileFlags.left) == TileFlags.left)
 		{
 			currData.direction = TileFlags.left | TileFlags.core;
-			currData.next = (tileY << 7) | (((tileX - 1) & (map.MapSize - 1)));
+			currData.next = (tileY << TPK_Map.W_TILES_LOG2) | (((tileX - 1) & (map.MapSize - 1)));
 
 			chainsInfo[chainCount++] = currData;
 		}
@@ -979,7 +978,7 @@ public class Plain : MonoBehaviour
 
 			//	check tile position
 			int xIndex = currData.next & (map.MapSize - 1);
-			int yIndex = currData.next >> 7;
+			int yIndex = currData.next >> TPK_Map.W_TILES_LOG2;
 
 			//	find any holder of the tile
 			tile = map.GetTile(xIndex, yIndex);
@@ -1004,13 +1003,13 @@ public class Plain : MonoBehaviour
 				else
 				{
 					TileFlags	pivot = TileFlags.allDirs;
-					byte		ruse = (byte)tile;
+					byte		dirBits = (byte)tile;
 
 					//	ways counts the number of direction flags
 					for (int k = 0; k < 4; k++)
 					{
-						ways += ruse & 1;
-						ruse >>= 1;
+						ways += dirBits & 1;
+						dirBits >>= 1;
 					}
 					
 					//	if we've hit a dead-end (only one direction)
@@ -1032,7 +1031,7 @@ public class Plain : MonoBehaviour
 					}
 
 					//	set current tile's new directions: flag as edge recipient, retain all sane current directions in tile
-					currData.direction = (TileFlags)(((byte)tile & ((byte)currData.match ^ (byte)TileFlags.wall)) | ((byte)pivot & (byte)TileFlags.core));
+					currData.direction = (tile & (currData.match ^ TileFlags.wall)) | (pivot & TileFlags.core);
 
 					//	if one direction remains, blast and continue
 					if (ways <= 2)
@@ -1042,14 +1041,14 @@ public class Plain : MonoBehaviour
 					{
 						//	actual edge situation - not using flow corner
 						//	update the tile
-						tile = (TileFlags)((byte)tile ^ (byte)pivot);
+						tile ^= pivot;
 						map.SetTile(xIndex, yIndex, tile);
 
 						//	update the real object if it's not dead
 						if (objectData.usedIndex >= 0)
 						{
 							Transform t = tileObjects[objectData.arrayIndex];
-							tileObjects[objectData.arrayIndex] = Instantiate(TilePrefabs[(int)((byte)tile & (byte)TileFlags.allDirs)], t.position, t.rotation, transform);
+							tileObjects[objectData.arrayIndex] = Instantiate(TilePrefabs[(int)(tile & TileFlags.allDirs)], t.position, t.rotation, transform);
 							Destroy(t.gameObject);
 						}
 
@@ -1073,9 +1072,9 @@ public class Plain : MonoBehaviour
 
 							//	...by using the currently facing back direction
 							if ((currData.direction & TileFlags.down) == TileFlags.down)
-								currData.next = ((yIndex - 1) & (map.MapSize - 1)) << 7 | xIndex;
+								currData.next = ((yIndex - 1) & (map.MapSize - 1)) << TPK_Map.W_TILES_LOG2 | xIndex;
 							else
-								currData.next = yIndex << 7 | ((xIndex - 1) & (map.MapSize - 1));
+								currData.next = yIndex << TPK_Map.W_TILES_LOG2 | ((xIndex - 1) & (map.MapSize - 1));
 
 							chainsInfo[chainCount + finalCount++] = currData;
 
@@ -1091,18 +1090,18 @@ public class Plain : MonoBehaviour
 						{
 							//	use our new pivot which contains the direction to be found to descend into edge
 							ChainData edgedata = new ChainData();
-							edgedata.match = (TileFlags)((byte)currData.match ^ (byte)TileFlags.allDirs);
-							edgedata.direction = (TileFlags)(((byte)edgedata.match & (byte)TileFlags.allDirs) ^ (byte)pivot);
+							edgedata.match = currData.match ^ TileFlags.allDirs;
+							edgedata.direction = (edgedata.match & TileFlags.allDirs) ^ pivot;
 
 							TileFlags	current = edgedata.direction & TileFlags.allDirs;
 							if (current == TileFlags.up)
-								edgedata.next = ((yIndex + 1) & (map.MapSize - 1)) << 7 | xIndex;
+								edgedata.next = ((yIndex + 1) & (map.MapSize - 1)) << TPK_Map.W_TILES_LOG2 | xIndex;
 							else if (current == TileFlags.down)
-								edgedata.next = ((yIndex - 1) & (map.MapSize - 1)) << 7 | xIndex;
+								edgedata.next = ((yIndex - 1) & (map.MapSize - 1)) << TPK_Map.W_TILES_LOG2 | xIndex;
 							else if (current == TileFlags.right)
-								edgedata.next = yIndex << 7 | ((xIndex + 1) & (map.MapSize - 1));
+								edgedata.next = yIndex << TPK_Map.W_TILES_LOG2 | ((xIndex + 1) & (map.MapSize - 1));
 							else if (current == TileFlags.left)
-								edgedata.next = yIndex << 7 | ((xIndex - 1) & (map.MapSize - 1));
+								edgedata.next = yIndex << TPK_Map.W_TILES_LOG2 | ((xIndex - 1) & (map.MapSize - 1));
 
 							chainsInfo[chainCount + finalCount++] = edgedata;
 
@@ -1121,7 +1120,7 @@ public class Plain : MonoBehaviour
 			if (ways == 2)
 			{
 				//	move next to next
-				switch ((TileFlags)((byte)currData.direction & (byte)TileFlags.allDirs))
+				switch (currData.direction & TileFlags.allDirs)
 				{
 				case TileFlags.up:		yIndex = (yIndex + 1) & (map.MapSize - 1); break;
 				case TileFlags.down:	yIndex = (yIndex - 1) & (map.MapSize - 1); break;
@@ -1129,7 +1128,7 @@ public class Plain : MonoBehaviour
 				case TileFlags.left:	xIndex = (xIndex - 1) & (map.MapSize - 1); break;
 				}
 
-				currData.next = yIndex << 7 | xIndex;
+				currData.next = yIndex << TPK_Map.W_TILES_LOG2 | xIndex;
 
 				chainsInfo[i - completed] = currData;
 			}

@@ -70,19 +70,19 @@ internal class TPK_Map {
     /// <param name="radiusY">縦の半径[tile]</param>
     public void MakeMaze(int coreX, int coreY, int radiusX, int radiusY) {
         //diretionを使うのでローカル変数()を作成
-        Direction[] dr = new Direction[4];
+        Direction[] directions = new Direction[4];
 
-        bool debug = (coreX < 0) || (coreY < 0);
+        bool isBoss = (coreX < 0) || (coreY < 0);
         byte variety;
         //引数が負の数だったら反転
-        if(debug == true)
+        if (isBoss)
         {
             coreX = -coreX;
             coreY = -coreY;
         }
         //中心から壁の少し先までを更地にするif文
-        if (coreX <= radiusX || (coreX + radiusX) >= 127 ||
-           coreY <= radiusY || (coreY + radiusY) >= 127)
+        if (coreX <= radiusX || (coreX + radiusX) >= WIDTH_TILES - 1 ||
+           coreY <= radiusY || (coreY + radiusY) >= HEIGHT_TILES - 1)
         {
             return;
         }
@@ -100,7 +100,7 @@ internal class TPK_Map {
         
         stackTop = 0;
         /// 固定タイル作成部分
-        if (debug == true)
+        if (isBoss)
         {
             tiles[coreX, coreY] = TileFlags.up | TileFlags.right | TileFlags.down | TileFlags.left | TileFlags.core | TileFlags.boss;
             tiles[(coreX - 1), coreY] = TileFlags.right | TileFlags.left | TileFlags.wall;
@@ -134,13 +134,13 @@ internal class TPK_Map {
             int baseX = xStack[stackTop];
             int baseY = yStack[stackTop];
             variety = 0;
-            if (MazeJudge(coreX, coreY, radiusX, radiusY, (baseX + 2), baseY)) { dr[(int)variety++] = Direction.right; }
-            if (MazeJudge(coreX, coreY, radiusX, radiusY, baseX, (baseY + 2))) { dr[(int)variety++] = Direction.up; }
-            if (MazeJudge(coreX, coreY, radiusX, radiusY, (baseX - 2), baseY)) { dr[(int)variety++] = Direction.left; }
-            if (MazeJudge(coreX, coreY, radiusX, radiusY, baseX, (baseY - 2))) { dr[(int)variety++] = Direction.down; }
+            if (MazeJudge(coreX, coreY, radiusX, radiusY, (baseX + 2), baseY)) { directions[variety++] = Direction.right; }
+            if (MazeJudge(coreX, coreY, radiusX, radiusY, baseX, (baseY + 2))) { directions[variety++] = Direction.up; }
+            if (MazeJudge(coreX, coreY, radiusX, radiusY, (baseX - 2), baseY)) { directions[variety++] = Direction.left; }
+            if (MazeJudge(coreX, coreY, radiusX, radiusY, baseX, (baseY - 2))) { directions[variety++] = Direction.down; }
             if (variety > 0)
             {
-                MazeMoveAndPush(baseX, baseY, dr[(int)Mathf.FloorToInt(Random.value * (variety - 1e-05f))]);
+                MazeMoveAndPush(baseX, baseY, directions[Mathf.FloorToInt(Random.value * (variety - 1e-05f))]);
                 MazePush(baseX, baseY);
             }
         }
@@ -150,13 +150,13 @@ internal class TPK_Map {
         //マップのタイルは正方格子なので，配置できる場所は「格子の十字の中央」のみ。
         //タイル角のH型には壁を置けない構造。以下はデバッグ的措置。
 
-        if(debug == true)
+        if (isBoss)
         {
             for(int i = coreX - 1; i < coreX + 2; i += 2)
             {
                 for(int j = coreY - 1; j < coreY + 2; j += 2)
                 {
-                    if((byte)tiles[i,j] == 0)
+                    if(tiles[i,j] == TileFlags.space)
                     {
                         tiles[i, j] = TileFlags.wall;
                     }
@@ -176,38 +176,38 @@ internal class TPK_Map {
                 if (tiles[i, j] == TileFlags.wall)
                 {
                     int num; //隣接する壁ブロックの数を数える箱
-                    TileFlags dummy_tile = TileFlags.space;
+                    TileFlags newTile = TileFlags.space;
 
                     num = 0;
                     if (j > 0 && tiles[i, (j - 1)] != TileFlags.space)
                     {
-                        dummy_tile |= TileFlags.down;
+                        newTile |= TileFlags.down;
                         num++;
                     }
 
                     if (i < (WIDTH_TILES - 1) && tiles[i + 1, j] != TileFlags.space)
                     {
-                        dummy_tile |= TileFlags.right;
+                        newTile |= TileFlags.right;
                         num++;
                     }
                     if (j < HEIGHT_TILES - 1 && tiles[i, j + 1] != TileFlags.space)
                     {
-                        dummy_tile |= TileFlags.up;
+                        newTile |= TileFlags.up;
                         num++;
                     }
 
                     if (i > 0 && tiles[i - 1, j] != TileFlags.space)
                     {
-                        dummy_tile |= TileFlags.left;
+                        newTile |= TileFlags.left;
                         num++;
                     }
 
                     if(num > 1)
                     {
-                        dummy_tile |= TileFlags.wall;
+                        newTile |= TileFlags.wall;
                     }
 
-                    tiles[i, j] = dummy_tile;
+                    tiles[i, j] = newTile;
 
                 }
             }
@@ -215,20 +215,17 @@ internal class TPK_Map {
     }
 
     private void MazePick() {
+        int tmp_x;
+        int tmp_y;
+        int rnd = Mathf.FloorToInt(Random.value * (stackTop - 1e-05f));
+        if (rnd != --stackTop)
         {
-             float value = Random.value /* ランタイム用API */;
-            int tmp_x;
-            int tmp_y;
-            int rnd = Mathf.FloorToInt(value * (stackTop - 1e-05f));
-            if (rnd != --stackTop)
-            {
-                tmp_x = xStack[stackTop];
-                tmp_y = yStack[stackTop];
-                xStack[stackTop] = xStack[rnd];
-                yStack[stackTop] = yStack[rnd];
-                xStack[rnd] = tmp_x;
-                yStack[rnd] = tmp_y;
-            }
+            tmp_x = xStack[stackTop];
+            tmp_y = yStack[stackTop];
+            xStack[stackTop] = xStack[rnd];
+            yStack[stackTop] = yStack[rnd];
+            xStack[rnd] = tmp_x;
+            yStack[rnd] = tmp_y;
         }
     }
 
