@@ -7,8 +7,8 @@ public class PlayerFile : UnityEngine.Object
 	public byte Version;
 	public float Difficulty;
 	public UpgradeData Upgs;
-	public ushort RespawnCost;		// 1 byte is not enough to hold Difficulty => Max Damage
-	public GunFlags GunsOwned;		// Missiles, Laser or Spight Cannon
+	public ushort RespawnCost;		// The price of a new tank
+	public GunFlags GunsOwned;		// The guns the player has bought
 	public GunType gunType;			// The Gun the player is currently using
 	public bool beamGunUnlocked;	// Is the beam gun unlocked?
 	public int bank;				// The players pile-of-gold
@@ -27,7 +27,7 @@ public class PlayerFile : UnityEngine.Object
 	public PlayerFile(PlayerScript player)
 	{
 		Difficulty = Menu.Difficulty;
-		Upgs = new UpgradeData((UpgradeData)player.Upgs);
+		Upgs = new UpgradeData(player.Upgs);
 		RespawnCost = (ushort)player.RespawnCost;
 		GunsOwned = player.GunsOwned;
 		gunType = player.GunType;
@@ -69,7 +69,7 @@ public class PlayerFile : UnityEngine.Object
 	{
 		int count;
 		UserControl current = new UserControl("temp");
-		byte first, obfus;
+		byte flags, obfus;
 		string locale;
 
 		if(File.Exists(baseName + "balls"))
@@ -80,7 +80,7 @@ public class PlayerFile : UnityEngine.Object
 				file.Close();
 			}
 
-			obfus = (byte)((byte)buffer[0] ^ (192 - 102));
+			obfus = (byte)(buffer[0] ^ (192 - 102));
 
 			for(int i = count - 1; i >= 1; i--)
 				buffer[i] ^= pepper[(i + obfus) & 127];
@@ -102,7 +102,7 @@ public class PlayerFile : UnityEngine.Object
 			GunsOwned = (GunFlags)binary.ReadByte();
 			gunType = (GunType)binary.ReadByte();
 
-			first = binary.ReadByte();
+			flags = binary.ReadByte();
 			bank = binary.ReadInt32();
 			level = binary.ReadUInt16();
 
@@ -145,11 +145,11 @@ public class PlayerFile : UnityEngine.Object
 			binary.Close();
 		}
 
-		beamGunUnlocked = (first & 0x01) != 0;
+		beamGunUnlocked = (flags & 0x01) != 0;
 
-		Screen.fullScreen = (first & 0x02) != 0;
+		Screen.fullScreen = (flags & 0x02) != 0;
 
-		Menu.AutoFire = (first & 0x04) != 0;
+		Menu.AutoFire = (flags & 0x04) != 0;
 
 		SimpleLocalise.Instance.Locale = locale;
 
@@ -162,10 +162,10 @@ public class PlayerFile : UnityEngine.Object
 	{
 		int count;
 		byte obfus = (byte)(Mathf.FloorToInt(UnityEngine.Random.value * 127.999f));
-		byte first = (byte)(beamGunUnlocked ? 0x01 : 0x00);
+		byte flags = (byte)(beamGunUnlocked ? 0x01 : 0x00);
 
-		first |= (byte)(Screen.fullScreen ? 0x02 : 0x00);
-		first |= (byte)(Menu.AutoFire ? 0x04 : 0x00);
+		flags |= (byte)(Screen.fullScreen ? 0x02 : 0x00);
+		flags |= (byte)(Menu.AutoFire ? 0x04 : 0x00);
 
 		using(BinaryWriter binary = new BinaryWriter(new MemoryStream(buffer, true)))
 		{
@@ -179,7 +179,7 @@ public class PlayerFile : UnityEngine.Object
 			binary.Write((byte)GunsOwned);
 			binary.Write((byte)gunType);
 
-			binary.Write(first);
+			binary.Write(flags);
 			binary.Write(bank);
 			binary.Write(level);
 

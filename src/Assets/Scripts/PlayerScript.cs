@@ -55,7 +55,7 @@ public class PlayerScript : MonoBehaviour, IUpgradeable, ILocalised
             if ((GunsOwned & ((GunFlags)(1 << ((int)value)))) == 0) return;
             gunType = value;
             if (gunObject != null) Destroy(gunObject);
-            gunObject = Instantiate(GunPrefabs[(int)gunType], turret.transform) as GameObject;
+            gunObject = Instantiate(GunPrefabs[(int)gunType], turret.transform);
             switch (gunType)
             {
                 case GunType.SingleGun:
@@ -125,7 +125,7 @@ public class PlayerScript : MonoBehaviour, IUpgradeable, ILocalised
     private float lastUpdateTime;
     private bool charging;
     private ParticleSystem.EmissionModule smoke;
-    private GameObject turret, RorR, death;
+    private GameObject turret, restartDialog, death;
     private Rigidbody body;
     private InputForce engine;
     private Plain icePlain;
@@ -169,12 +169,11 @@ public class PlayerScript : MonoBehaviour, IUpgradeable, ILocalised
     {
         icePlain = Ice.GetComponent<Plain>();
         MouseTurret mt = turret.GetComponent<MouseTurret>();
-        InputForce f = GetComponent<InputForce>();
         FetchControls("Default");
         mt.TurretX = turretX;
         mt.TurretY = turretY;
-        f.MoveX = moveX;
-        f.MoveY = moveY;
+        engine.MoveX = moveX;
+        engine.MoveY = moveY;
         Shoot.Fire = fire;
         transform.Find("EnginePosX/Engine").GetComponent<EngineToggle>().Axis = moveX;
         transform.Find("EngineNegX/Engine").GetComponent<EngineToggle>().Axis = moveX;
@@ -382,7 +381,7 @@ public class PlayerScript : MonoBehaviour, IUpgradeable, ILocalised
         }
         Paused = false;
         Time.timeScale = 1;
-        UIActive = true; ;
+        UIActive = true;
         HealAll();
     }
 
@@ -428,7 +427,7 @@ public class PlayerScript : MonoBehaviour, IUpgradeable, ILocalised
                 {
                     if (++g > (int)GunType.BeamGun) g = 0;
                 } while (((int)GunsOwned & (1 << g)) == 0);
-                GunType = (GunType)((byte)g);
+                GunType = (GunType)g;
             }
             else if (swapGuns.GetNegJustPressed())
             {
@@ -437,13 +436,13 @@ public class PlayerScript : MonoBehaviour, IUpgradeable, ILocalised
                 {
                     if (--g < 0) g = (int)GunType.BeamGun;
                 } while (((int)GunsOwned & (1 << g)) == 0);
-                GunType = (GunType)((byte)g);
+                GunType = (GunType)g;
             }
 
-            if (Input.GetKeyDown(KeyCode.Alpha1) && (((byte)GunsOwned) & 1) == 1) GunType = GunType.SingleGun;
-            if (Input.GetKeyDown(KeyCode.Alpha2) && (((byte)GunsOwned) & 2) == 2) GunType = GunType.Spinigun;
-            if (Input.GetKeyDown(KeyCode.Alpha3) && (((byte)GunsOwned) & 4) == 4) GunType = GunType.TripleGun;
-            if (Input.GetKeyDown(KeyCode.Alpha4) && (((byte)GunsOwned) & 8) == 8) GunType = GunType.BeamGun;
+            if (Input.GetKeyDown(KeyCode.Alpha1) && (GunsOwned & GunFlags.SingleGun) == GunFlags.SingleGun) GunType = GunType.SingleGun;
+            if (Input.GetKeyDown(KeyCode.Alpha2) && (GunsOwned & GunFlags.Spinigun) == GunFlags.Spinigun) GunType = GunType.Spinigun;
+            if (Input.GetKeyDown(KeyCode.Alpha3) && (GunsOwned & GunFlags.TripleGun) == GunFlags.TripleGun) GunType = GunType.TripleGun;
+            if (Input.GetKeyDown(KeyCode.Alpha4) && (GunsOwned & GunFlags.BeamGun) == GunFlags.BeamGun) GunType = GunType.BeamGun;
         } // if not paused or dead
         lastUpdateTime = Time.time;
     }
@@ -533,7 +532,7 @@ public class PlayerScript : MonoBehaviour, IUpgradeable, ILocalised
         {
             if (klaxon.isPlaying) klaxon.Stop();
             body.isKinematic = true;
-            death = Instantiate(DeathEffectPrefab, turret.transform.position, turret.transform.rotation) as GameObject;
+            death = Instantiate(DeathEffectPrefab, turret.transform.position, turret.transform.rotation);
             turret.SetActive(false);
             smoke.rateOverTime = 0;
             Spawner.Active = false;
@@ -544,14 +543,14 @@ public class PlayerScript : MonoBehaviour, IUpgradeable, ILocalised
     private void RestartOrRespawn()
     {
         if (klaxon.isPlaying) klaxon.Stop();
-        RorR = Instantiate(RestartspawnPrefab, UIFrame) as GameObject;
+        restartDialog = Instantiate(RestartspawnPrefab, UIFrame);
         UIActive = true;
-        (RorR.transform.Find("TankCostText").GetComponent<Text>()).text = RespawnCost.ToString();
-        Button restartButton = RorR.transform.Find("Restart/RestartButton").GetComponent<Button>();
+        (restartDialog.transform.Find("TankCostText").GetComponent<Text>()).text = RespawnCost.ToString();
+        Button restartButton = restartDialog.transform.Find("Restart/RestartButton").GetComponent<Button>();
         restartButton.onClick.AddListener(Restart);
         restartButton.Select();
-        RorR.transform.Find("QuitPanel/ExitButton").GetComponent<Button>().onClick.AddListener(Exit);
-        GameObject respawn = RorR.transform.Find("Respawn").gameObject, noRespawn = RorR.transform.Find("NoRespawn").gameObject;
+        restartDialog.transform.Find("QuitPanel/ExitButton").GetComponent<Button>().onClick.AddListener(Exit);
+        GameObject respawn = restartDialog.transform.Find("Respawn").gameObject, noRespawn = restartDialog.transform.Find("NoRespawn").gameObject;
         if (score + bank < RespawnCost)
         {
             respawn.SetActive(false);
@@ -584,10 +583,10 @@ public class PlayerScript : MonoBehaviour, IUpgradeable, ILocalised
 
     public void Respawn()
     {
-        if (RorR != null)
+        if (restartDialog != null)
         {
-            Destroy(RorR);
-            RorR = null;
+            Destroy(restartDialog);
+            restartDialog = null;
         }
         UIActive = false;
         if ((score -= RespawnCost) < 0)
@@ -603,10 +602,10 @@ public class PlayerScript : MonoBehaviour, IUpgradeable, ILocalised
 
     public void Restart()
     {
-        if (RorR != null)
+        if (restartDialog != null)
         {
-            Destroy(RorR);
-            RorR = null;
+            Destroy(restartDialog);
+            restartDialog = null;
         }
         UIActive = false;
         shieldWear = armorWear = score = 0;
@@ -621,10 +620,10 @@ public class PlayerScript : MonoBehaviour, IUpgradeable, ILocalised
 
     public void Exit()
     {
-        if (RorR != null)
+        if (restartDialog != null)
         {
-            Destroy(RorR);
-            RorR = null;
+            Destroy(restartDialog);
+            restartDialog = null;
         }
         StopGame();
         Reset();
