@@ -12,8 +12,7 @@ public class AreaTitle : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		float now = Time.time;
-		float elapsed = now - startTime;
+		float elapsed = Time.time - startTime;
 		if (elapsed >= 1.8f) {
 			Destroy(gameObject);
 			return;

@@ -6,7 +6,7 @@ public class BulletHit : MonoBehaviour {
 
 	void OnCollisionEnter(){
 		if (DeathEffectPrefab != null) {
-			Instantiate(DeathEffectPrefab, this.transform.position, this.transform.rotation);
+			Instantiate(DeathEffectPrefab, transform.position, transform.rotation);
 		}
 		Destroy (gameObject);
 	}

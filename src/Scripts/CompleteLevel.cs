@@ -42,9 +42,9 @@ public class CompleteLevel : MonoBehaviour {
 	
 	private int startBank;
 	private int Earnings;
-	private int sRespawnCost;
-	private GunFlags sGunsOwned;
-	private GunType sGunType;
+	private int startRespawnCost;
+	private GunFlags startGunsOwned;
+	private GunType startGunType;
 	private UpgradeData startUpgs;
 	private UpgradeData startLevels;
 
@@ -55,9 +55,9 @@ public class CompleteLevel : MonoBehaviour {
 		startBank = UpgradePanel.PlayerToUpgrade.Bank;
 		startUpgs = new UpgradeData(UpgradePanel.PlayerToUpgrade.Upgs);
 		startLevels = new UpgradeData(UpgradePanel.Levels);
-		sRespawnCost = UpgradePanel.PlayerToUpgrade.RespawnCost;
-		sGunsOwned = UpgradePanel.PlayerToUpgrade.GunsOwned;
-		sGunType = UpgradePanel.PlayerToUpgrade.GunType;
+		startRespawnCost = UpgradePanel.PlayerToUpgrade.RespawnCost;
+		startGunsOwned = UpgradePanel.PlayerToUpgrade.GunsOwned;
+		startGunType = UpgradePanel.PlayerToUpgrade.GunType;
 
 		ScoreText.text = UpgradePanel.PlayerToUpgrade.ScoreText.text;
 		// damage repair
@@ -166,13 +166,13 @@ public class CompleteLevel : MonoBehaviour {
 		if ((UpgradePanel.PlayerToUpgrade.GunsOwned & GunFlags.BeamGun) == GunFlags.BeamGun) {
 			BeamDamagePanel.SetActive(true);
 			BeamGunPanel.SetActive(false);
-			BeamGunFrame.gameObject.SetActive(true);
+			BeamGunFrame.SetActive(true);
 		}
 		else {
 			BeamDamagePanel.SetActive(false);
 			BeamGunPanel.SetActive(true);
 			NewBeamGunButton.gameObject.SetActive(UpgradePanel.PlayerToUpgrade.Bank >= 20000);
-			BeamGunFrame.gameObject.SetActive(UpgradePanel.PlayerToUpgrade.BeamGunUnlocked);
+			BeamGunFrame.SetActive(UpgradePanel.PlayerToUpgrade.BeamGunUnlocked);
 		}
 
 		foreach (UpgradePanel panel in panels) {
@@ -192,9 +192,9 @@ public class CompleteLevel : MonoBehaviour {
 		UpgradePanel.PlayerToUpgrade.ScaleHealthGauges();
 		UpgradePanel.PlayerToUpgrade.HealAll();
 		UpgradePanel.Levels.Copy(startLevels);
-		UpgradePanel.PlayerToUpgrade.RespawnCost = sRespawnCost;
-		UpgradePanel.PlayerToUpgrade.GunsOwned = sGunsOwned;
-		UpgradePanel.PlayerToUpgrade.GunType = sGunType;
+		UpgradePanel.PlayerToUpgrade.RespawnCost = startRespawnCost;
+		UpgradePanel.PlayerToUpgrade.GunsOwned = startGunsOwned;
+		UpgradePanel.PlayerToUpgrade.GunType = startGunType;
 		RefundButton.gameObject.SetActive(false);
 		TopSlider.SlideTo(-5);
 		updateUpgrades();
@@ -216,7 +216,7 @@ public class CompleteLevel : MonoBehaviour {
 	public void BuyGun(int gun) {
 		UpgradePanel.PlayerToUpgrade.GunsOwned |= (GunFlags)(1 << gun);
 		UpgradePanel.PlayerToUpgrade.GunType = (GunType)gun;
-		if (gun == 3) {
+		if ((GunType)gun == GunType.BeamGun) {
 			UpgradePanel.PlayerToUpgrade.Bank -= 20000;
 		}
 		else {

@@ -219,7 +219,7 @@ public class ControlsMenu : MonoBehaviour {
 		GetKeyUI.Waiting = true;
 		savedSelection = eventSys.currentSelectedGameObject;
 		eventSys.SetSelectedGameObject(null);
-		Instantiate(GetKeyPrefab, this.transform);
+		Instantiate(GetKeyPrefab, transform);
 		keyPressCallback = callback;
 	}
 

@@ -12,7 +12,7 @@ public class Crasher : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		var pos = transform.position;
-		if (pos.y <= crashHeight || (ceiling > 0 && transform.position.y > ceiling)) {
+		if (pos.y <= crashHeight || (ceiling > 0 && pos.y > ceiling)) {
 			if (ExplodePrefab != null) {
 				Instantiate(ExplodePrefab, transform.position, transform.rotation);
 			}

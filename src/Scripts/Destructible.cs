@@ -17,7 +17,7 @@ public class Destructible : MonoBehaviour {
 		//	already dead, waiting to go
 		if (Health <= 0)
 			return;
-		if ((Health = Health - otherBody.mass) > 0) {
+		if ((Health -= otherBody.mass) > 0) {
 			BroadcastMessage("FlashMat", Color.red);
 			return;
 		}
