@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// The rules that the jobs rest on, played through the scene.
+// The rules that play rests on, played through the scene.
 public class RuleTests : GameTest
 {
     // lays tiles in the clear middle of the area and lets the plain show them

@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// One test a job, played through the scene with keys, clicks and frames.
-public class JobTests : GameTest
+// The game played through the scene with keys, clicks and frames.
+public class PlayTests : GameTest
 {
     [Fact]
     public void NewGameStartsAreaZero()
